@@ -11,6 +11,12 @@ typedef int (*WNDPROC)(int hWnd, int msg, intptr_t wParam, intptr_t lParam);
 
 static struct { char *className; WNDPROC proc; } windows[MAX_WINDOWS];
 
+/* Whether the handle is that of an open window. */
+static int IsOpen(int hWnd)
+{
+    return hWnd > 0 && hWnd <= MAX_WINDOWS && windows[hWnd - 1].className != NULL;
+}
+
 /* Opens a window of the class, whose messages go to proc; returns its handle, or 0 when the table is full. */
 int CreateWindow(const char *lpClassName, WNDPROC lpfnWndProc)
 {
@@ -26,7 +32,7 @@ int CreateWindow(const char *lpClassName, WNDPROC lpfnWndProc)
 
 void DestroyWindow(int hWnd)
 {
-    if (hWnd > 0 && hWnd <= MAX_WINDOWS) {
+    if (IsOpen(hWnd)) {
         free(windows[hWnd - 1].className);
         windows[hWnd - 1].className = NULL;
     }
@@ -46,8 +52,5 @@ int FindWindow(const char *lpClassName, const char *lpWindowName)
 /* Calls the window's procedure at once and returns its result; 0 for a handle that is not open. */
 int SendMessage(int hWnd, int Msg, intptr_t wParam, intptr_t lParam)
 {
-    if (hWnd <= 0 || hWnd > MAX_WINDOWS || windows[hWnd - 1].className == NULL) {
-        return 0;
-    }
-    return windows[hWnd - 1].proc(hWnd, Msg, wParam, lParam);
+    return IsOpen(hWnd) ? windows[hWnd - 1].proc(hWnd, Msg, wParam, lParam) : 0;
 }
