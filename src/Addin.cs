@@ -209,9 +209,9 @@ namespace MSN_Call_in
                     // Replacements run in array order, so a code is matched only if an earlier
                     // entry has not already consumed part of it. The replacement ":)" is not
                     // itself in the list, so it is never rewritten again.
-                    foreach (string t in this.strFaceIcon)
+                    foreach (string strIcon in this.strFaceIcon)
                     {
-                        strModifiedText = strModifiedText.Replace(t, this.strSmileFace);
+                        strModifiedText = strModifiedText.Replace(strIcon, this.strSmileFace);
                     }
                 }
 
